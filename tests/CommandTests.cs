@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.Diagnostics;
 using System.Drawing;
 using System.Drawing.Imaging;
@@ -184,7 +185,7 @@ namespace ContextMenu.Tests
                 if (dialog != null)
                 {
                     timer.Dispose();
-                    ComboBox[] boxes = Find<ComboBox>(dialog).ToArray();
+                    ComboBox[] boxes = Descendants(dialog).OfType<ComboBox>().ToArray();
                     boxes.First(box => box.DropDownStyle == ComboBoxStyle.DropDown).Text = fileName;
                     dialogFilter = boxes.First(box => box.DropDownStyle == ComboBoxStyle.DropDownList).Items[0].ToString();
                     Find<Button>(dialog, button).PerformClick();
@@ -193,14 +194,14 @@ namespace ContextMenu.Tests
             timer.Start();
         }
 
-        private static System.Collections.Generic.IEnumerable<T> Find<T>(Control parent) where T : Control
+        private static IEnumerable<Control> Descendants(Control parent)
         {
-            return parent.Controls.Cast<Control>().SelectMany(child => Find<T>(child).Concat(child is T ? new[] { (T)child } : new T[0]));
+            return parent.Controls.Cast<Control>().SelectMany(child => new[] { child }.Concat(Descendants(child)));
         }
 
         private static T Find<T>(Control parent, string text) where T : Control
         {
-            return Find<T>(parent).FirstOrDefault(control => control.Text == text);
+            return Descendants(parent).OfType<T>().FirstOrDefault(control => control.Text == text);
         }
         #endregion
     }
