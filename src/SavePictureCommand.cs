@@ -25,8 +25,10 @@ namespace ContextMenu
             {
                 SavePictures();
             }
-            catch
+            catch (Exception ex)
             {
+                if (!renvofen.micaps3.GlobalRes.noMessageBox)
+                    MessageService.ShowMessage(ex.Message);
             }
         }
 
@@ -189,6 +191,7 @@ namespace ContextMenu
             {
                 img.Save(picSaveFileName, System.Drawing.Imaging.ImageFormat.Png);
             }
+            img.Dispose();
         }
 
         private Bitmap GetCurrentPicture()

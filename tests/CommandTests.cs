@@ -91,6 +91,10 @@ namespace ContextMenu.Tests
             Answer(Path.Combine(folder, "map.xyz"), "Save");
             Click(3);
             Assert.False(File.Exists(Path.Combine(folder, "map.xyz")));
+
+            WorkspaceSingleton.Workspace.ActiveViewContent = null;
+            Answer(Path.Combine(folder, "map.png"), "Save");
+            Assert.True(ClosesAMessage(() => Click(3)));
         }
 
         [Fact]
@@ -192,6 +196,29 @@ namespace ContextMenu.Tests
                 }
             };
             timer.Start();
+        }
+
+        /// <summary>
+        /// Runs the action, clicking OK on any message box it shows; tells whether one was shown.
+        /// </summary>
+        private static bool ClosesAMessage(Action action)
+        {
+            bool shown = false;
+            using (System.Windows.Forms.Timer timer = new System.Windows.Forms.Timer { Interval = 200 })
+            {
+                timer.Tick += (sender, e) =>
+                {
+                    Form box = Application.OpenForms.Cast<Form>().FirstOrDefault(form => Find<Button>(form, "OK") != null);
+                    if (box != null)
+                    {
+                        shown = true;
+                        Find<Button>(box, "OK").PerformClick();
+                    }
+                };
+                timer.Start();
+                action();
+            }
+            return shown;
         }
 
         private static IEnumerable<Control> Descendants(Control parent)
