@@ -55,7 +55,8 @@ namespace ContextMenu
                 worker.DoWork += new DoWorkEventHandler(worker_DoWork);
                 worker.RunWorkerAsync();
                 // The timer runs on the UI thread, so the form is created there and not on the
-                // worker thread. Each call adds another Tick handler to the same timer.
+                // worker thread.
+                monitortimer.Tick -= new EventHandler(monitortimer_Tick);
                 monitortimer.Tick += new EventHandler(monitortimer_Tick);
                 monitortimer.Start();
             }

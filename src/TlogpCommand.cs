@@ -46,6 +46,7 @@ namespace ContextMenu
                 BackgroundWorker worker = new BackgroundWorker();
                 worker.DoWork += new DoWorkEventHandler(worker_DoWork);
                 worker.RunWorkerAsync();
+                monitortimer.Tick -= new EventHandler(monitortimer_Tick);
                 monitortimer.Tick += new EventHandler(monitortimer_Tick);
                 monitortimer.Start();
             }
