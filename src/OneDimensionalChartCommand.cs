@@ -32,10 +32,8 @@ namespace ContextMenu
         {
             try
             { 
-                float[] distance = null;
+                float[] distance = new float[renvofen.micaps3.GlobalRes.globalStaInfo.Length];
                 float d = 0, ang = 0, speed = 0;
-                if (distance == null || distance.Length == 0)
-                    distance = new float[renvofen.micaps3.GlobalRes.globalStaInfo.Length];
                 for (int i = 0; i < renvofen.micaps3.GlobalRes.globalStaInfo.Length; i++)
                 {
                     renvofen.micaps3.StaInfo sInfo = renvofen.micaps3.GlobalRes.globalStaInfo[i];
