@@ -74,7 +74,7 @@ namespace ContextMenu
                 monitortimer.Stop();
                 isShow = false;
                 // The point is passed as "lon,lat" text, for example "116.4,39.9".
-                nwpFrmTimeSerial f = new nwpFrmTimeSerial(param.ToString(), Global_CM.lon.ToString() + "," + Global_CM.lat.ToString());
+                nwpFrmTimeSerial f = new nwpFrmTimeSerial(param, Global_CM.lon.ToString() + "," + Global_CM.lat.ToString());
                 if (!f.IsDisposed)
                 {
                     f.Show();
