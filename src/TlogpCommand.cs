@@ -65,7 +65,7 @@ namespace ContextMenu
             {
                 monitortimer.Stop();
                 isShow = false;
-                renvofen.micaps3.myTlogp t = new renvofen.micaps3.myTlogp(Global_CM.lon, Global_CM.lat);
+                new renvofen.micaps3.myTlogp(Global_CM.lon, Global_CM.lat);
                 StatusMessageHelper.ShowMessage("");
             }
         }
