@@ -196,13 +196,11 @@ namespace ContextMenu
 
         private Bitmap GetCurrentPicture()
         {
-            Bitmap img = null;
             IRenderView tempView = WorkspaceSingleton.Workspace.ActiveViewContent as IRenderView;
             IMicapsMainView mapView = tempView as IMicapsMainView;
             renvofen.micaps3.C_View m_View = mapView.Map.ViewWidget;
             m_View.RefreshPainter();
-            img = m_View.MakeViewAreaBitmap();
-            return img;
+            return m_View.MakeViewAreaBitmap();
         }
     }
 }

@@ -41,14 +41,12 @@ namespace ContextMenu
 
         private Bitmap GetCurrentPicture()
         {
-            Bitmap img = null;
             IRenderView tempView = WorkspaceSingleton.Workspace.ActiveViewContent as IRenderView;
             IMicapsMainView mapView = tempView as IMicapsMainView;
             C_View m_View = mapView.Map.ViewWidget;
             // Repaint first so the bitmap holds the latest rendering of the view.
             m_View.RefreshPainter();
-            img = m_View.MakeViewAreaBitmap();
-            return img;
+            return m_View.MakeViewAreaBitmap();
         }
     }
 }
