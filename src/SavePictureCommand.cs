@@ -35,7 +35,6 @@ namespace ContextMenu
         private void SavePictures()
         {
             SaveFileDialog dlgSaveFile = new SaveFileDialog();
-            string fileName = null;
             // The filter text follows the configured interface language; the order PNG, GIF, BMP,
             // JPEG is the same in both languages.
             if (renvofen.micaps3.GlobalRes.language == "中文")
@@ -48,8 +47,7 @@ namespace ContextMenu
             }
             if (dlgSaveFile.ShowDialog() == DialogResult.OK)
             {
-                fileName = dlgSaveFile.FileName;
-                savePicture(fileName);
+                savePicture(dlgSaveFile.FileName);
             }
             if (renvofen.micaps3.GlobalRes.language == "中文")
             {
