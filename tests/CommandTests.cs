@@ -20,7 +20,7 @@ using Xunit;
 namespace ContextMenu.Tests
 {
     /// <summary>
-    /// Each job as the example joins it: a press on the map, then the command's menu item.
+    /// Each command as the example joins it: a press on the map, then the command's menu item.
     /// The map is 700 x 400 pixels over 70..140 E and 55..15 N, so pixel (350, 200) is 105,35.
     /// </summary>
     public class CommandTests : IDisposable
@@ -48,7 +48,7 @@ namespace ContextMenu.Tests
             }
         }
 
-        #region 任务
+        #region 测试
         [Fact]
         public void ModelTimeSeriesOpensTopmostForThePressedPointOnly()
         {
